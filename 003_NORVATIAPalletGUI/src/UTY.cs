@@ -10,6 +10,11 @@ namespace NORVATIA.PalletGUI
 	/// </summary>
 	internal class UTY
 	{
+		public const int WM_MOUSEMOVE   = 0x0200;
+		public const int WM_LBUTTONDOWN = 0x0201;
+		public const int WM_LBUTTONUP   = 0x0202;
+		public const int WM_MOUSELEAVE  = 0x02A3;
+
 		/// <summary>
 		/// System Menu Enabled
 		/// </summary>
