@@ -27,6 +27,15 @@ namespace NORVATIA.PalletGUI
 
 
 
+        /// <summary>
+        /// Click は WndProc が WM_LBUTTONUP で発生させるため、Control 標準のクリックを止めます。
+        /// </summary>
+        protected CustomButtonBase()
+        {
+            SetStyle(ControlStyles.StandardClick, false);
+        }
+
+
         #region プロパティ
 
 
@@ -583,7 +592,8 @@ namespace NORVATIA.PalletGUI
             }
 
             // The base handler always runs afterwards, so the standard Control mouse events and
-            // focus handling still happen.
+            // focus handling still happen; its own Click is off (StandardClick), so one press
+            // gives one Click.
             base.WndProc(ref m);
         }
 
