@@ -432,8 +432,9 @@ namespace AssetCoordinator6_Uninstall
                 try
                 {
                     string strPath = tomcat5path + @"\webapps\acaddon\bin\";
-                    // The path is quoted because the install folder may contain spaces.
-                    process2.StartInfo.FileName = "\"" + strPath + @"instsrv.exe" + "\"";
+                    // The file name is not a command line and takes no quotes; the argument is
+                    // quoted because the install folder may contain spaces.
+                    process2.StartInfo.FileName = strPath + @"instsrv.exe";
                     process2.StartInfo.Arguments = " /u \"" + strPath + @"ACUpdate.exe" + "\"";
                     process2.Start();
                     process2.WaitForExit();
