@@ -60,8 +60,9 @@ namespace UnitFile
                     return FILE_NOT_FOUND;
                 }
 
-                // Parts are joined in the order GetFileSystemEntries returned them; no sorting is
-                // done here.
+                // Parts are joined in name order; GetFileSystemEntries returns them in the file
+                // system's order.
+                Array.Sort(files, StringComparer.Ordinal);
                 List<string> fileList = new List<string>();
 
                 foreach (string file in files)
