@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    [Collection("Registry")]
+    [Collection("Registry and forms")]
     public class GraphicButtonTests
     {
         const int WM_MOUSEMOVE = 0x0200, WM_LBUTTONDOWN = 0x0201, WM_LBUTTONUP = 0x0202, WM_MOUSELEAVE = 0x02A3;
@@ -57,19 +57,17 @@ namespace Tests
         {
             WithButton((button, form) =>
             {
-                {
-                    button.DialogResult = DialogResult.Retry;
-                    button.Send(WM_MOUSEMOVE);
-                    button.Send(WM_LBUTTONDOWN);
-                    button.Send(WM_LBUTTONUP);
-                    Application.DoEvents();
-                    Assert.Equal(1, button.Clicks);
-                    Assert.Equal(DialogResult.Retry, form.DialogResult);
-                    form.DialogResult = DialogResult.None;
-                    button.PerformClick();
-                    Assert.Equal(2, button.Clicks);
-                    Assert.Equal(DialogResult.Retry, form.DialogResult);
-                }
+                button.DialogResult = DialogResult.Retry;
+                button.Send(WM_MOUSEMOVE);
+                button.Send(WM_LBUTTONDOWN);
+                button.Send(WM_LBUTTONUP);
+                Application.DoEvents();
+                Assert.Equal(1, button.Clicks);
+                Assert.Equal(DialogResult.Retry, form.DialogResult);
+                form.DialogResult = DialogResult.None;
+                button.PerformClick();
+                Assert.Equal(2, button.Clicks);
+                Assert.Equal(DialogResult.Retry, form.DialogResult);
             });
         }
 

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    [Collection("Registry")]
+    [Collection("Registry and forms")]
     public class UninstallerTests
     {
         const string Uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    [Collection("Registry")]
+    [Collection("Registry and forms")]
     public class UnitFileTests
     {
         /// <summary>Runs UnitFile.exe (from exeDir, else the build output) on a registry store.</summary>
