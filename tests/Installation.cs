@@ -19,6 +19,7 @@ namespace Tests
         static Installation()
         {
             Directory.CreateDirectory(Store);
+            AppDomain.CurrentDomain.DomainUnload += (s, e) => Directory.Delete(Store, true);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Store);
             Environment.SetEnvironmentVariable("ComSpec", Stubs + "/cmd");
             Environment.SetEnvironmentVariable("PATH", Stubs + ":" + Environment.GetEnvironmentVariable("PATH"));
