@@ -4,13 +4,16 @@
  * the names under which Mono looks for these DLLs.
  *
  * LogonUserA is a plain sign-in stand-in: it accepts a user and password listed in the file that
- * LOGON_ACCOUNTS names (one "user password" pair a line) and nothing else.
+ * LOGON_ACCOUNTS names (one "user password" pair a line) and nothing else. Its token is a
+ * pointer-sized HANDLE, which CloseHandle accepts only as handed out; a failure's error code is
+ * set in errno, where Mono's SetLastError = true reads it for Marshal.GetLastWin32Error.
  *
  * RegOpenKeyEx, RegQueryValueEx and RegCloseKey read HKEY_LOCAL_MACHINE from the store that Mono's
  * registry uses ($MONO_REGISTRY_PATH/LocalMachine, else /etc/mono/registry/LocalMachine: a folder a
  * key, in lower case, with its values in values.xml). Only string values are served.
  */
 #include <ctype.h>
+#include <errno.h>
 #include <iconv.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -29,9 +32,10 @@
 
 static unsigned int last_error;
 static unsigned int next_token;
+static char tokens[64]; /* a token is the address of one of these */
 
 int LogonUserA(const char *user, const char *domain, const char *password,
-               unsigned int type, unsigned int provider, unsigned int *token)
+               unsigned int type, unsigned int provider, uintptr_t *token)
 {
     char line[1024], name[512], secret[512];
     const char *path = getenv("LOGON_ACCOUNTS");
@@ -44,10 +48,10 @@ int LogonUserA(const char *user, const char *domain, const char *password,
     if (f)
         fclose(f);
     if (!found) {
-        last_error = ERROR_LOGON_FAILURE;
+        errno = last_error = ERROR_LOGON_FAILURE;
         return 0;
     }
-    *token = ++next_token;
+    *token = (uintptr_t)&tokens[next_token++ % sizeof tokens];
     return 1;
 }
 
@@ -56,9 +60,9 @@ unsigned int GetLastError(void)
     return last_error;
 }
 
-int CloseHandle(unsigned int handle)
+int CloseHandle(uintptr_t handle)
 {
-    return handle != 0;
+    return handle >= (uintptr_t)tokens && handle < (uintptr_t)(tokens + sizeof tokens);
 }
 
 int RegOpenKeyEx(uintptr_t key, const char *sub_key, int options, int sam, uintptr_t *result)

@@ -45,11 +45,13 @@ namespace Tests
             using (Tomcat tomcat = new Tomcat())
             {
                 tomcat.Version("6.1.0");
-                tomcat.Zip(tomcat.Installer("6.2.0"));
+                // The installer takes longer than the service's next look at the request.
+                tomcat.Zip(tomcat.Installer("6.2.0", 20000));
                 tomcat.Request("tomcat", "secret", "6.2.0");
                 tomcat.Start();
                 Assert.Equal("6.2.0", tomcat.WaitForResult());
                 Assert.Equal("tomcat|secret|DOM", File.ReadAllText(tomcat.Root + "/installer-args.txt"));
+                Assert.Contains("Token Close成功", tomcat.EventLog());
                 tomcat.WaitFor(() => !File.Exists(tomcat.RequestFile));
                 Assert.False(File.Exists(tomcat.Data + "/addon.zip"));
                 Assert.False(Directory.Exists(tomcat.Data + "/addon"));
@@ -64,6 +66,7 @@ namespace Tests
             {
                 new { Name = "missing field", Version = "6.1.0", User = "", Password = "secret", Zip = "good", Expected = failed + Message("add_err_msg1"), RequestRemoved = true },
                 new { Name = "no version.txt", Version = (string)null, User = "tomcat", Password = "secret", Zip = "good", Expected = failed + Message("add_err_msg2"), RequestRemoved = true },
+                new { Name = "empty version", Version = "", User = "tomcat", Password = "secret", Zip = "good", Expected = Message("msg_err_version"), RequestRemoved = true },
                 new { Name = "version below 6", Version = "5.9.0", User = "tomcat", Password = "secret", Zip = "good", Expected = Message("msg_err_version"), RequestRemoved = true },
                 new { Name = "already applied", Version = "6.3.0", User = "tomcat", Password = "secret", Zip = "good", Expected = Message("msg_err_exists"), RequestRemoved = true },
                 new { Name = "logon refused", Version = "6.1.0", User = "tomcat", Password = "wrong", Zip = "good", Expected = failed + Message("add_err_msg3"), RequestRemoved = true },
@@ -103,11 +106,11 @@ namespace Tests
         public void EncryptedTextReadsBackWholeAndOtherFilesGiveNull()
         {
             string file = Path.GetTempFileName();
-            string text = "remote\u000B20261213\u000Bsrv\u000B8080";
+            string text = "remote\u000B20261213\u000Bsrv\u000B8080\u000B管理者";
             Cript3DES des = new Cript3DES();
             Assert.True(des.EncryptTextToFile(text, file));
             Assert.Equal(text, des.DecryptTextFromFile(file));
-            Assert.Equal(text + Environment.NewLine, des.DecryptTextFromMemory(File.ReadAllBytes(file)).TrimEnd('\0'));
+            Assert.Equal(text + Environment.NewLine, des.DecryptTextFromMemory(File.ReadAllBytes(file)));
             File.WriteAllText(file, "plain text, not cipher text");
             Assert.Null(des.DecryptTextFromFile(file));
             File.Delete(file);
@@ -164,10 +167,10 @@ namespace Tests
             }
 
             /// <summary>Test data: an add-on installer that records its arguments and installs the version.</summary>
-            public string Installer(string version)
+            public string Installer(string version, int milliseconds = 0)
             {
                 string exe = Root + "/setup.exe";
-                string source = "class Setup { static void Main(string[] a) {"
+                string source = "class Setup { static void Main(string[] a) { System.Threading.Thread.Sleep(" + milliseconds + ");"
                     + " System.IO.File.WriteAllText(@\"" + Root + "/installer-args.txt\", string.Join(\"|\", a));"
                     + " System.IO.File.WriteAllText(@\"" + Webapps + "/AssetCoordinator/log/version.txt\", \"version=" + version + "\\r\\n\"); } }";
                 CompilerResults built = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(

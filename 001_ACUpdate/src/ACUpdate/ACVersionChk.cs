@@ -27,7 +27,7 @@ namespace ACUpdate
                 STrData2 = STrData1[0].Split('=');
                 ACVersion = STrData2[1].Trim();
                 ver = ACVersion;
-                if (ver == "") return true;
+                if (ver == "") return false;
 
                 return true;
             }

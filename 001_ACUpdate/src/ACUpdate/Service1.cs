@@ -221,7 +221,7 @@ namespace ACUpdate
 
 
                 // ユーザーアカウントチェック
-                uint Token = 0;
+                System.IntPtr Token = System.IntPtr.Zero;
                 string strErrMsg = "";
                 uint LOGON32_LOGON_INTERACTIVE = 3; //Logon32LogonInteractive;
                 uint LOGON32_PROVIDER_DEFAULT = 0; //Logon32ProviderDefault;
@@ -232,7 +232,7 @@ namespace ACUpdate
                     if (ret == 0)
                     {
                         uint dwRet;
-                        dwRet = CommUtility01.APIHandle.GetLastError();
+                        dwRet = (uint)System.Runtime.InteropServices.Marshal.GetLastWin32Error();
                         strErrMsg = "ユーザー認証に失敗 RTN=" + ret + " エラー番号=" + dwRet +
                             " ユーザ名=[" + fsUser + "] ドメイン名=[" + fsDomain + "]";
                         eventLog.WriteEntry(strErrMsg, EventLogEntryType.Error);
@@ -255,19 +255,21 @@ namespace ACUpdate
                     strErrMsg = "ユーザー認証に成功 ユーザ名=[" + fsUser + "] ドメイン名=[" + fsDomain + "]";
                     eventLog.WriteEntry(strErrMsg);
 
-                    if (Token != 0)
+                    if (Token != System.IntPtr.Zero)
                     {
                         int ret2 = CommUtility01.APIHandle.CloseHandle(Token);
                         if (ret2 != 0)
                         {
                             eventLog.WriteEntry("ユーザー認証　Token Close成功");
                         }
-                        Token = 0;
+                        Token = System.IntPtr.Zero;
                     }
                 }
                 catch
                 {
                     eventLog.WriteEntry("ユーザー認証時　例外エラー発生", EventLogEntryType.Error);
+                    ACAddonDeleteFile(AcUpdateTXT);
+                    ACAddonDeleteFile(AcAddonPath + fsACAddonZip);
                     rWrite.ResultWriteFile(UpdateResultTXT, msg_err_add + add_err_msg4);
                     continue;
                 }
@@ -361,7 +363,10 @@ namespace ACUpdate
                 }
                 psi.CreateNoWindow = true;
                 psi.UseShellExecute = false;
-                System.Diagnostics.Process p = System.Diagnostics.Process.Start(psi);
+                using (System.Diagnostics.Process p = System.Diagnostics.Process.Start(psi))
+                {
+                    p.WaitForExit();
+                }
                 eventLog.WriteEntry("executeAddon() ACアドオンインストーラー 起動&WAIT 終了");
             }
             catch (Exception ex)
@@ -388,9 +393,10 @@ namespace ACUpdate
             eventLog.WriteEntry("IN ExpandZipFile()");
             eventLog.WriteEntry("zipPath,expandDir="+zipPath+","+expandDir);
             bool retB = true;
+            ZipFile zip = null;
             try
             {
-                ZipFile zip = new ZipFile(zipPath, System.Text.Encoding.GetEncoding("Shift_JIS"));
+                zip = new ZipFile(zipPath, System.Text.Encoding.GetEncoding("Shift_JIS"));
                 if (!Directory.Exists(expandDir))
                 {
                     Directory.CreateDirectory(expandDir);
@@ -399,6 +405,7 @@ namespace ACUpdate
                 {
                     eventLog.WriteEntry("ExpandZipFile() ファイルがない .ZIP=" + zipPath, EventLogEntryType.Error);
                     eventLog.WriteEntry("OUT ExpandZipFile() ERROR");
+                    zip.Dispose();
                     return false ;
                 }
                 zip.ExtractAll(expandDir, ExtractExistingFileAction.OverwriteSilently);
@@ -406,6 +413,7 @@ namespace ACUpdate
             }
             catch
             {
+                if (zip != null) zip.Dispose();
                 eventLog.WriteEntry("ExpandZipFile() 解凍失敗 解凍先=" + expandDir, EventLogEntryType.Error);
                 eventLog.WriteEntry("OUT ExpandZipFile() ERROR");
                 return false ;

@@ -4,13 +4,13 @@ namespace CommUtility01
 {
     class APIHandle
     {
-        [DllImport("Advapi32.dll")]
-        public extern static int LogonUserA(string Username, string Domain, string Password, uint LogonType, uint LogonProvider, ref uint pToken);
+        [DllImport("Advapi32.dll", SetLastError = true)]
+        public extern static int LogonUserA(string Username, string Domain, string Password, uint LogonType, uint LogonProvider, ref System.IntPtr pToken);
 
         [DllImport("Kernel32.dll")]
         public extern static uint GetLastError();
 
         [DllImport("Kernel32.dll")]
-        public extern static int CloseHandle(uint handle);
+        public extern static int CloseHandle(System.IntPtr handle);
     }
 }

@@ -113,10 +113,11 @@ namespace CommonUtility01
         /// <returns>復号化した文字列</returns>
         public string DecryptTextFromFile(String FileName)
         {
+            FileStream fsDecrypted = null;
             try
             {
                 // ファイルを開く
-                FileStream fsDecrypted = File.Open(FileName, FileMode.OpenOrCreate);
+                fsDecrypted = File.Open(FileName, FileMode.Open);
 
                 // DES暗号処理オブジェクトを作成し、暗号解除オブジェクトを使って復号する
                 TripleDESCryptoServiceProvider DES = new TripleDESCryptoServiceProvider();
@@ -135,6 +136,7 @@ namespace CommonUtility01
             }
             catch (Exception)
             {
+                if (fsDecrypted != null) fsDecrypted.Close();
                 return null;
             }
         }
@@ -156,8 +158,9 @@ namespace CommonUtility01
                 CryptoStream cryptostreamDecr = new CryptoStream(msDecrypt, desDecrypt, CryptoStreamMode.Read);
                 // 文字列を読み込む
                 Byte[] sTemp = new Byte[Data.Length];
-                cryptostreamDecr.Read(sTemp, 0, sTemp.Length);
-                return new ASCIIEncoding().GetString(sTemp);
+                int iLen = 0, iRead;
+                while ((iRead = cryptostreamDecr.Read(sTemp, iLen, sTemp.Length - iLen)) > 0) iLen += iRead;
+                return new UTF8Encoding().GetString(sTemp, 0, iLen);
 
             }
             catch (CryptographicException)
