@@ -29,7 +29,7 @@ namespace Tests
         }
 
         [Fact]
-        public void JoinsThePartsInNameOrderIntoAZipAndDeletesThem()
+        public void JoinsThePartsInPartNumberOrderIntoAZipAndDeletesThem()
         {
             using (Installation inst = new Installation())
             {
@@ -44,7 +44,7 @@ namespace Tests
                     zip = ms.ToArray();
                 }
                 int[] cuts = { 0, 10, zip.Length / 3, zip.Length / 2, zip.Length };
-                string[] names = { "AC610UPD_001.exe", "AC610UPD_002.exe", "AC610UPD_003.exe", "AC610UPD_010.exe" };
+                string[] names = { "AC610UPD_1.exe", "AC610UPD_2.exe", "AC610UPD_9.exe", "AC610UPD_10.exe" };
                 foreach (int i in new[] { 3, 1, 0, 2 })
                     File.WriteAllBytes(data + "/" + names[i], zip.Skip(cuts[i]).Take(cuts[i + 1] - cuts[i]).ToArray());
 

@@ -60,9 +60,10 @@ namespace UnitFile
                     return FILE_NOT_FOUND;
                 }
 
-                // Parts are joined in name order; GetFileSystemEntries returns them in the file
-                // system's order.
-                Array.Sort(files, StringComparer.Ordinal);
+                // Parts are joined in part-number order (GetFileSystemEntries returns them in the
+                // file system's order): a shorter name has the smaller number, so AC610UPD_9.exe
+                // comes before AC610UPD_10.exe, and names of one length compare character by character.
+                Array.Sort(files, (x, y) => x.Length != y.Length ? x.Length - y.Length : string.CompareOrdinal(x, y));
                 List<string> fileList = new List<string>();
 
                 foreach (string file in files)
