@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -68,6 +69,10 @@ namespace Tests
                 button.PerformClick();
                 Assert.Equal(2, button.Clicks);
                 Assert.Equal(DialogResult.Retry, form.DialogResult);
+                // A press released outside the button is no click.
+                button.Send(WM_LBUTTONDOWN);
+                button.Send(WM_LBUTTONUP, 300, 10);
+                Assert.Equal(2, button.Clicks);
             });
         }
 
@@ -76,9 +81,12 @@ namespace Tests
         {
             WithButton((button, form) =>
             {
+                PropertyDescriptor designer = TypeDescriptor.GetProperties(button)["ButtonColor"];
                 foreach (GraphicButton.ButtonColorMode colour in new[] { GraphicButton.ButtonColorMode.Blue, GraphicButton.ButtonColorMode.Red, GraphicButton.ButtonColorMode.Green, GraphicButton.ButtonColorMode.Orange })
                 {
                     button.ButtonColor = colour;
+                    // The designer leaves out a value equal to the default, so a new button must start with it.
+                    Assert.True(designer.ShouldSerializeValue(button) || new GraphicButton().ButtonColor == colour, colour + " survives a designer save");
                     button.ResetButtonStatus();
                     float normal = button.Shade();
                     button.Send(WM_MOUSEMOVE);

@@ -420,18 +420,21 @@ namespace NORVATIA.PalletGUI
                         // The shadow is drawn 1 px right and down, and the box is then moved back
                         // so the main text is drawn over it in place.
                         rc.Offset(1, 1);
-                        g.DrawString(
-                            Text, Font, new SolidBrush(Color.Black), rc, sf);
+                        using (SolidBrush shadow = new SolidBrush(Color.Black))
+                            g.DrawString(
+                                Text, Font, shadow, rc, sf);
                         rc.Offset(-1, -1);
                     }
 
                     // Disabled text is always grey, whatever ForeColor is.
-                    g.DrawString(
-                        Text, Font,
-                        new SolidBrush(Enabled ? ForeColor : Color.Gray),
-                        rc, sf);
+                    using (SolidBrush text = new SolidBrush(Enabled ? ForeColor : Color.Gray))
+                        g.DrawString(
+                            Text, Font,
+                            text,
+                            rc, sf);
                 }
             }
+            sf.Dispose();
         }
 
 
@@ -533,10 +536,10 @@ namespace NORVATIA.PalletGUI
                         Invalidate();
                     }
 
-                    // Click is raised on every button-up whose wParam has zero upper 16 bits.
-                    // Whether the pointer is still inside the control and the current state are
-                    // not checked here.
-                    if ((int)m.WParam >> 16 == 0)
+                    // Click is raised on a button-up whose wParam has zero upper 16 bits and whose
+                    // pointer is still inside the control; a release outside cancels it. The
+                    // current state is not checked here.
+                    if ((int)m.WParam >> 16 == 0 && ClientRectangle.Contains(UTY.LParamToMousePoint(m.LParam)))
                     {
                         OnClick(EventArgs.Empty);
                     }

@@ -32,7 +32,7 @@ namespace NORVATIA.PalletGUI
 		[DllImport("gdi32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)]
 		public static extern int DeleteObject(IntPtr hObj);
 
-		[DllImport("gdi32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)]
+		[DllImport("gdi32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern bool TextOutA(IntPtr hDC, int nXStart, int nYStart, string lpString, int cbString);
 
 		public const int SRCCOPY = 0xCC0020;//BitBlt rater-opperation

@@ -138,7 +138,7 @@ namespace NORVATIA.PalletGUI
 		/// 描画するボタンスタイルの色を指定します。None の時は指定されたボタン画像が表示されます。
 		/// </summary>
 		/// <remarks>Emptyに変更しても描画されないので、値を明示しようにしておく</remarks>
-		[CategoryAttribute("拡張設定"), Description("描画するボタンスタイルの色を指定します。None の時は指定されたボタン画像が表示されます。"), BrowsableAttribute(true),DefaultValueAttribute(ButtonColorMode.Blue)]
+		[CategoryAttribute("拡張設定"), Description("描画するボタンスタイルの色を指定します。None の時は指定されたボタン画像が表示されます。"), BrowsableAttribute(true),DefaultValueAttribute(ButtonColorMode.None)]
 		public virtual GraphicButton.ButtonColorMode ButtonColor
 		{
 			get
@@ -405,7 +405,8 @@ namespace NORVATIA.PalletGUI
 				UTY.FillRoundRectangle(g, lgb, r, 5);
 				// A one-pixel line just above the midpoint, in the first frame colour, hides the
 				// seam where the two halves of the gradient meet.
-				g.DrawRectangle(new Pen(colors[0]), new Rectangle(r.Left + 1, r.Top + r.Height / 2 - 1, r.Width - 3, 1));
+				using (Pen seam = new Pen(colors[0]))
+					g.DrawRectangle(seam, new Rectangle(r.Left + 1, r.Top + r.Height / 2 - 1, r.Width - 3, 1));
 			}
 			// Each Inflate(-1, -1) steps one pixel inward, giving an outer frame fill, an inner
 			// base fill, and a faint white highlight ring; a 20x20 button ends with a 16x16 ring.
@@ -417,10 +418,12 @@ namespace NORVATIA.PalletGUI
 				cb.Colors = colors2;
 				lgb.InterpolationColors = cb;
 				UTY.FillRoundRectangle(g, lgb, r, 5);
-				g.DrawRectangle(new Pen(colors2[1]), new Rectangle(r.Left + 1, r.Top + r.Height / 2 - 1, r.Width - 3, 1));
+				using (Pen seam = new Pen(colors2[1]))
+					g.DrawRectangle(seam, new Rectangle(r.Left + 1, r.Top + r.Height / 2 - 1, r.Width - 3, 1));
 			}
 			r.Inflate(-1, -1);
-			UTY.DrawRoundRectangle(g, new Pen(Color.FromArgb(127, 255, 255, 255)), r, 5);
+			using (Pen ring = new Pen(Color.FromArgb(127, 255, 255, 255)))
+				UTY.DrawRoundRectangle(g, ring, r, 5);
 		}
 		/// <summary>
 		/// ボタンにマークを描画します。
@@ -470,6 +473,7 @@ namespace NORVATIA.PalletGUI
 					}
 					UTY.DrawRoundRectangle(g, p, r1, 3);
 					g.DrawImage(newimg, r2.Left, r2.Top, r2, GraphicsUnit.Pixel);
+					newimg.Dispose();
 					UTY.DrawRoundRectangle(g, p, r2, 3);
 					break;
 				case ButtonDrawMark.Minimize:
@@ -532,7 +536,8 @@ namespace NORVATIA.PalletGUI
 				this._DrawButtonBase(g, this.buttonColorMode);
 				// Rollover lays a white fill at alpha 63 (about a quarter) over the base to
 				// lighten it; pushed below uses black at the same alpha to darken it.
-				UTY.FillRoundRectangle(g, new SolidBrush(Color.FromArgb(63, 255, 255, 255)), ClientRectangle, buttonRound);
+				using (SolidBrush light = new SolidBrush(Color.FromArgb(63, 255, 255, 255)))
+					UTY.FillRoundRectangle(g, light, ClientRectangle, buttonRound);
 			}
 			this._DrawButtonMark(g, this.buttonDrawMark);
 		}
@@ -545,7 +550,8 @@ namespace NORVATIA.PalletGUI
 			if (!this._DrawButtonImage(g, this.ImagePushedState))
 			{
 				this._DrawButtonBase(g, this.buttonColorMode);
-				UTY.FillRoundRectangle(g, new SolidBrush(Color.FromArgb(63, 0, 0, 0)), ClientRectangle, buttonRound);
+				using (SolidBrush dark = new SolidBrush(Color.FromArgb(63, 0, 0, 0)))
+					UTY.FillRoundRectangle(g, dark, ClientRectangle, buttonRound);
 			}
 			this._DrawButtonMark(g, this.buttonDrawMark);
 		}
@@ -584,12 +590,15 @@ namespace NORVATIA.PalletGUI
 				// The outline is stroked before the fill, so the fill covers the inner half of the
 				// pen and only about TextEdgeSize/2 shows outside the glyphs.
 				if (this.TextEdgeDraw)
-					g.DrawPath(new Pen(this.TextEdgeColor, this.TextEdgeSize), gp);
+					using (Pen edge = new Pen(this.TextEdgeColor, this.TextEdgeSize))
+						g.DrawPath(edge, gp);
 				if (this.Enabled) {
-					g.FillPath(new SolidBrush(this.ForeColor), gp);
+					using (SolidBrush fill = new SolidBrush(this.ForeColor))
+						g.FillPath(fill, gp);
 				}
 				else {
-					g.FillPath(new SolidBrush(this.DisableForeColor), gp);
+					using (SolidBrush fill = new SolidBrush(this.DisableForeColor))
+						g.FillPath(fill, gp);
 				}
 			}
 			g.SmoothingMode = current_sm;

@@ -169,6 +169,7 @@ namespace NORVATIA.PalletGUI
 			path.AddArc(rect.Left, rect.Top, r, r, 180, 90);
 
 			g.DrawPath(pen, path);
+			path.Dispose();
 			g.SmoothingMode = oldSmoothing;
 			g.PixelOffsetMode = oldOffset;
 		}
@@ -195,6 +196,7 @@ namespace NORVATIA.PalletGUI
 
 
 			g.FillPath(brush, path);
+			path.Dispose();
 			g.SmoothingMode = oldSmoothing;
 			g.PixelOffsetMode = oldOffset;
 		}
@@ -202,7 +204,8 @@ namespace NORVATIA.PalletGUI
 		public static void SetPixel(Graphics g, int x, int y, Color col)
 		{
 			// Graphics has no per-pixel setter, so a 1×1 rectangle is filled instead.
-			g.FillRectangle(new SolidBrush(col), new Rectangle(new Point(x, y), new Size(1,1)));
+			using (SolidBrush brush = new SolidBrush(col))
+				g.FillRectangle(brush, new Rectangle(new Point(x, y), new Size(1,1)));
 		}
 	}
 }
