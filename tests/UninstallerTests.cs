@@ -173,25 +173,38 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("AMD64", "{D186FB22-A57C-4B93-880A-D1A11090E996}")]
-        [InlineData("x86", "{CE213242-2C17-4E62-9802-78C2DA800276}")]
-        public void Step3UninstallsSqlServerAndItsNativeClient(string architecture, string nativeClient)
+        [InlineData("AMD64", "{D186FB22-A57C-4B93-880A-D1A11090E996}", true)]
+        [InlineData("x86", "{CE213242-2C17-4E62-9802-78C2DA800276}", true)]
+        [InlineData("AMD64", "{D186FB22-A57C-4B93-880A-D1A11090E996}", false)]
+        public void Step3UninstallsSqlServerAndItsNativeClient(string architecture, string nativeClient, bool sqlProgramDir)
         {
-            using (Installation inst = new Installation())
+            // Without SqlProgramDir the folders' paths would start at the root, whose MSSQL folder must stay.
+            bool atRoot = !sqlProgramDir && !Directory.Exists("/MSSQL");
+            if (atRoot) Directory.CreateDirectory("/MSSQL/DATA");
+            try
             {
-                string sql = inst.Root + "/sql";
-                Directory.CreateDirectory(sql + "/MSSQL10_50.MSSQLSERVER/MSSQL/DATA");
-                Directory.CreateDirectory(sql + "/MSSQL/DATA");
-                inst.Set(Architecture, "PROCESSOR_ARCHITECTURE", architecture);
-                inst.Set(Setup, "SqlProgramDir", sql);
-                inst.Set(SqlUninstall, "UninstallString", inst.Program(inst.Root + "/setup100") + " /Action=Uninstall");
-                inst.Set(Uninstall + nativeClient, "UninstallString", inst.Program(inst.Root + "/nativeclient"));
-                foreach (string tree in SqlTrees) inst.Set(tree + @"\Parameters", "Name", "value");
-                List<string> boxes = Press("button3", DialogResult.Yes);
-                Assert.Equal(new[] { "引き続き、SQL Server 2008 R2 Native Client をアンインストールします。", "SQL Server 2008 R2 Expressのアンインストールが完了しました。" }, boxes.Skip(1));
-                Assert.Equal(new[] { "setup100 /Action=Uninstall", "nativeclient" }, inst.Calls());
-                Assert.All(SqlTrees, tree => Assert.Null(Registry.LocalMachine.OpenSubKey(tree)));
-                Assert.Equal(new[] { sql + "/MSSQL10_50.MSSQLSERVER", sql + "/MSSQL" }.Where(Directory.Exists), new string[0]);
+                using (Installation inst = new Installation())
+                {
+                    string sql = inst.Root + "/sql";
+                    Directory.CreateDirectory(sql + "/MSSQL10_50.MSSQLSERVER/MSSQL/DATA");
+                    Directory.CreateDirectory(sql + "/MSSQL/DATA");
+                    inst.Set(Architecture, "PROCESSOR_ARCHITECTURE", architecture);
+                    if (sqlProgramDir) inst.Set(Setup, "SqlProgramDir", sql);
+                    inst.Set(SqlUninstall, "UninstallString", inst.Program(inst.Root + "/setup100") + " /Action=Uninstall");
+                    inst.Set(Uninstall + nativeClient, "UninstallString", inst.Program(inst.Root + "/nativeclient"));
+                    foreach (string tree in SqlTrees) inst.Set(tree + @"\Parameters", "Name", "value");
+                    List<string> boxes = Press("button3", DialogResult.Yes);
+                    Assert.Equal(new[] { "引き続き、SQL Server 2008 R2 Native Client をアンインストールします。", "SQL Server 2008 R2 Expressのアンインストールが完了しました。" }, boxes.Skip(1));
+                    Assert.Equal(new[] { "setup100 /Action=Uninstall", "nativeclient" }, inst.Calls());
+                    Assert.All(SqlTrees, tree => Assert.Null(Registry.LocalMachine.OpenSubKey(tree)));
+                    string[] folders = { sql + "/MSSQL10_50.MSSQLSERVER", sql + "/MSSQL" };
+                    Assert.Equal(sqlProgramDir ? new string[0] : folders, folders.Where(Directory.Exists));
+                    if (atRoot) Assert.True(Directory.Exists("/MSSQL/DATA"));
+                }
+            }
+            finally
+            {
+                if (atRoot && Directory.Exists("/MSSQL")) Directory.Delete("/MSSQL", true);
             }
         }
 

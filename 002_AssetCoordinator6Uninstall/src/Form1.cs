@@ -404,6 +404,7 @@ namespace AssetCoordinator6_Uninstall
                         // throws, and the outer catch shows the "already uninstalled" message.
                         Microsoft.Win32.RegistryKey oldKey8 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyPath8, true);
                         tomcat5path = (string)oldKey8.GetValue("ImagePath");
+                        oldKey8.Close();
 
                         // This cut depends on ImagePath having exactly the layout the service
                         // installer writes: an opening quote, the install folder, then a
@@ -578,6 +579,7 @@ namespace AssetCoordinator6_Uninstall
                     //// 実行結果を格納
                     string read1 = p.StandardOutput.ReadToEnd();
                     p.WaitForExit();// プロセス終了まで待機
+                    p.Close();
                 }
 
                 //コネクタ用Uninstaller
@@ -612,6 +614,7 @@ namespace AssetCoordinator6_Uninstall
                     //// 実行結果を格納
                     string read = p.StandardOutput.ReadToEnd();
                     p.WaitForExit();// プロセス終了まで待機
+                    p.Close();
                 }
 
                 MessageBox.Show("AssetCoordinator サービス/コンテンツ アンインストール完了しました。", "アンインストール完了");
@@ -646,6 +649,7 @@ namespace AssetCoordinator6_Uninstall
                 string keyPath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";
 
                 string[] subkeys;
+                names3 = null;
 
                 // CreateSubKey opens this key and creates it if it is absent. Each subkey below is
                 // also opened with CreateSubKey, so a name that has just been enumerated is not
@@ -667,13 +671,14 @@ namespace AssetCoordinator6_Uninstall
                         // match, the last one enumerated wins.
                         if (nameS == "Asset Coordinator 6 Maintenance Tool" || nameS == "Asset Coordinator 6 MaintenanceTool")
                         {
-                            // names3 is a field, so a value found by an earlier click is still
-                            // there when nothing matches on a later one.
+                            // names3 is cleared at each click, so a value found by an earlier click
+                            // is not run again when nothing matches on a later one.
                             names3 = (string)keyS.GetValue("UninstallString");
 
                             keyUri = keyS;
 
                         }
+                        if (keyS != keyUri) keyS.Close();
                     }
                     // This assumes the form "MsiExec.exe /I{GUID}". Index 11 is the space, 12 is
                     // "/", and 13 is the switch letter, for example "I". A string shorter than 14
@@ -703,12 +708,14 @@ namespace AssetCoordinator6_Uninstall
                     //// 実行結果を格納
                     string read = p.StandardOutput.ReadToEnd();
                     p.WaitForExit();// プロセス終了まで待機
+                    p.Close();
 
 
                     // After the uninstaller exits, the same key is re-read. A null value means the
                     // entry is gone and counts as success. Otherwise button2 is re-enabled so the
                     // step can be retried.
                     string una = ((string)keyUri.GetValue("UninstallString"));
+                    keyUri.Close();
 
                     if (una == null)
                     {
@@ -811,6 +818,7 @@ namespace AssetCoordinator6_Uninstall
                         //// 実行結果を格納
                         string read1 = p.StandardOutput.ReadToEnd();
                         p.WaitForExit();// プロセス終了まで待機
+                        p.Close();
 
                         string una = null;
 
@@ -820,6 +828,7 @@ namespace AssetCoordinator6_Uninstall
                         if (d21)
                         {
                             una = getRegQueryValueEx(keyPath4, "UninstallString");
+                            KeySql.Close();
                         }
                         else 
                         {
@@ -873,6 +882,7 @@ namespace AssetCoordinator6_Uninstall
                                 //// 実行結果を格納
                                 string read = p1.StandardOutput.ReadToEnd();
                                 p1.WaitForExit();// プロセス終了まで待機
+                                p1.Close();
                             }
 
                             //レジストリ削除
@@ -913,14 +923,15 @@ namespace AssetCoordinator6_Uninstall
 
                             // DATA is removed before its parent instance folder. Each folder has
                             // its read-only attributes cleared first so that the recursive delete
-                            // can go through.
-                            if (System.IO.Directory.Exists(strPath1))
+                            // can go through. Without SqlProgramDir nothing is deleted, since the
+                            // paths would then start at the root of the drive.
+                            if (strSqlPath != null && System.IO.Directory.Exists(strPath1))
                             {
                                 System.IO.DirectoryInfo d = new System.IO.DirectoryInfo(strPath1);
                                 RemoveReadonlyAttribute(d);
                                 System.IO.Directory.Delete(strPath1, true);
                             }
-                            if (System.IO.Directory.Exists(strPath))
+                            if (strSqlPath != null && System.IO.Directory.Exists(strPath))
                             {
                                 System.IO.DirectoryInfo d = new System.IO.DirectoryInfo(strPath);
                                 RemoveReadonlyAttribute(d);
@@ -931,13 +942,13 @@ namespace AssetCoordinator6_Uninstall
                             string sqlexplus = strSqlPath + @"\MSSQL";
                             string sqlPlus = sqlexplus + @"\DATA";
 
-                            if (System.IO.Directory.Exists(sqlPlus))
+                            if (strSqlPath != null && System.IO.Directory.Exists(sqlPlus))
                             {
                                 System.IO.DirectoryInfo d = new System.IO.DirectoryInfo(sqlPlus);
                                 RemoveReadonlyAttribute(d);
                                 System.IO.Directory.Delete(sqlPlus, true); // true は サブ フォルダを全て削除
                             }
-                            if (System.IO.Directory.Exists(sqlexplus))
+                            if (strSqlPath != null && System.IO.Directory.Exists(sqlexplus))
                             {
                                 System.IO.DirectoryInfo d = new System.IO.DirectoryInfo(sqlexplus);
                                 RemoveReadonlyAttribute(d);
