@@ -420,18 +420,14 @@ namespace NORVATIA.PalletGUI
                         // The shadow is drawn 1 px right and down, and the box is then moved back
                         // so the main text is drawn over it in place.
                         rc.Offset(1, 1);
-                        using (SolidBrush shadow = new SolidBrush(Color.Black))
-                            g.DrawString(
-                                Text, Font, shadow, rc, sf);
+                        using (SolidBrush brush = new SolidBrush(Color.Black))
+                            g.DrawString(Text, Font, brush, rc, sf);
                         rc.Offset(-1, -1);
                     }
 
                     // Disabled text is always grey, whatever ForeColor is.
-                    using (SolidBrush text = new SolidBrush(Enabled ? ForeColor : Color.Gray))
-                        g.DrawString(
-                            Text, Font,
-                            text,
-                            rc, sf);
+                    using (SolidBrush brush = new SolidBrush(Enabled ? ForeColor : Color.Gray))
+                        g.DrawString(Text, Font, brush, rc, sf);
                 }
             }
             sf.Dispose();
