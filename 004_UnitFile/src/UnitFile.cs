@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
@@ -64,12 +63,6 @@ namespace UnitFile
                 // file system's order): a shorter name has the smaller number, so AC610UPD_9.exe
                 // comes before AC610UPD_10.exe, and names of one length compare character by character.
                 Array.Sort(files, (x, y) => x.Length != y.Length ? x.Length - y.Length : string.CompareOrdinal(x, y));
-                List<string> fileList = new List<string>();
-
-                foreach (string file in files)
-                {
-                    fileList.Add(file);
-                }
 
                 using (FileStream unitFile = new FileStream(unitFilePath, FileMode.Create, FileAccess.Write))
                 {
@@ -77,7 +70,7 @@ namespace UnitFile
                     long fileSize = 0;
                     byte[] buffer = new byte[READ_BYTE];
 
-                    foreach (string file in fileList)
+                    foreach (string file in files)
                     {
                         using (FileStream splitFile = new FileStream(file, FileMode.Open, FileAccess.Read))
                         {
@@ -140,29 +133,26 @@ namespace UnitFile
             }
 
             //acaddon base location
-            string end_path4 = @"\webapps\acaddon\WEB-INF\data";
+            string acaddon_path = @"\webapps\acaddon\WEB-INF\data";
 
             // Plain concatenation, so a stored path ending in a backslash gives a doubled
             // separator.
-            string full_path = path + end_path4;
-
-            return full_path;
+            return path + acaddon_path;
         }
 
         private static string convertEncode(string str)
         {
-            System.Text.Encoding euc_jp = System.Text.Encoding.UTF8;
+            System.Text.Encoding utf8 = System.Text.Encoding.UTF8;
             System.Text.Encoding sjis = System.Text.Encoding.GetEncoding("Shift_JIS");
 
             //文字列をバイト配列に変換
-            byte[] euc_jp_bytes = euc_jp.GetBytes(str);
+            byte[] utf8_bytes = utf8.GetBytes(str);
 
             //S-JISのバイト配列に変換
-            byte[] sjis_bytes = System.Text.Encoding.Convert(euc_jp, sjis, euc_jp_bytes);
+            byte[] sjis_bytes = System.Text.Encoding.Convert(utf8, sjis, utf8_bytes);
 
             //文字列に変換して返す
-            string sjis_string = sjis.GetString(sjis_bytes);
-            return sjis_string;
+            return sjis.GetString(sjis_bytes);
         }
     }
 }
