@@ -32,32 +32,32 @@ namespace ACUpdate
             strdata = des.DecryptTextFromFile(filenm);
             if (strdata == null) strdata = "";
             // '11'で分割
-            string[] stArityTmp;
-            stArityTmp = strdata.Split('\u000B');
-            if (stArityTmp.Length < 11) Array.Resize(ref stArityTmp, 11);
+            string[] stArrayTmp;
+            stArrayTmp = strdata.Split('\u000B');
+            if (stArrayTmp.Length < 11) Array.Resize(ref stArrayTmp, 11);
 
-            if (stArityTmp[0] == null) kind = "";
-            else kind = stArityTmp[0];
-            if (stArityTmp[1] == null) dt = "";
-            else dt = stArityTmp[1];
-            if (stArityTmp[2] == null) server = "";
-            else server = stArityTmp[2];
-            if (stArityTmp[3] == null) port = "";
-            else port = stArityTmp[3];
-            if (stArityTmp[4] == null) domain = "";
-            else domain = stArityTmp[4];
-            if (stArityTmp[5] == null) user  = "";
-            else user = stArityTmp[5];
-            if (stArityTmp[6] == null) password = "";
-            else password = stArityTmp[6];
-            if (stArityTmp[7] == null) ACVer = "";
-            else ACVer = stArityTmp[7];
-            if (stArityTmp[8] == null) ACAddonZip = "";
-            else ACAddonZip = stArityTmp[8];
-            if (stArityTmp[9] == null) ACAddonZipExtractDir = "";
-            else ACAddonZipExtractDir = stArityTmp[9];
-            if (stArityTmp[10] == null) ACAddonExePath = "";
-            else ACAddonExePath = stArityTmp[10];
+            if (stArrayTmp[0] == null) kind = "";
+            else kind = stArrayTmp[0];
+            if (stArrayTmp[1] == null) dt = "";
+            else dt = stArrayTmp[1];
+            if (stArrayTmp[2] == null) server = "";
+            else server = stArrayTmp[2];
+            if (stArrayTmp[3] == null) port = "";
+            else port = stArrayTmp[3];
+            if (stArrayTmp[4] == null) domain = "";
+            else domain = stArrayTmp[4];
+            if (stArrayTmp[5] == null) user  = "";
+            else user = stArrayTmp[5];
+            if (stArrayTmp[6] == null) password = "";
+            else password = stArrayTmp[6];
+            if (stArrayTmp[7] == null) ACVer = "";
+            else ACVer = stArrayTmp[7];
+            if (stArrayTmp[8] == null) ACAddonZip = "";
+            else ACAddonZip = stArrayTmp[8];
+            if (stArrayTmp[9] == null) ACAddonZipExtractDir = "";
+            else ACAddonZipExtractDir = stArrayTmp[9];
+            if (stArrayTmp[10] == null) ACAddonExePath = "";
+            else ACAddonExePath = stArrayTmp[10];
 
             if (kind != "remote"
                 || dt == "" || user == "" || ACVer == "" || ACAddonZip == "" || ACAddonZipExtractDir == "" ||ACAddonExePath == ""

@@ -392,7 +392,6 @@ namespace ACUpdate
         {
             eventLog.WriteEntry("IN ExpandZipFile()");
             eventLog.WriteEntry("zipPath,expandDir="+zipPath+","+expandDir);
-            bool retB = true;
             ZipFile zip = null;
             try
             {
@@ -419,7 +418,7 @@ namespace ACUpdate
                 return false ;
             }
             eventLog.WriteEntry("OUT ExpandZipFile()");
-            return retB;
+            return true;
         }
 
         private bool ACAddonDeleteFile(String file)
