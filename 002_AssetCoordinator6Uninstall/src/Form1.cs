@@ -39,7 +39,7 @@ namespace AssetCoordinator6_Uninstall
 
         //インストール先情報を保持
         private string tomcat5path = null;
-        private string names3 = null;
+        private string maintenanceUninstallString = null;
 
         // レジストリキーのフルパスを指定して、指定したレジストリキーを開く関数
         [DllImport("advapi32.dll", CharSet = CharSet.Auto)]
@@ -83,7 +83,7 @@ namespace AssetCoordinator6_Uninstall
         /// 指定したDirectoryInfoオブジェクトのReadOnly属性を解除する。
         /// サブフォルダ・ファイルについても再帰的に属性解除する。
         /// </summary>
-        /// <param name="dirInfo">속성을 삭제하는 DirectoryInfo오브젝트</param>
+        /// <param name="dirInfo">属性を解除するDirectoryInfoオブジェクト</param>
         public static void RemoveReadonlyAttribute(System.IO.DirectoryInfo dirInfo)
         {
             //ReadOnly属性がついているときははずす
@@ -386,25 +386,23 @@ namespace AssetCoordinator6_Uninstall
                 button2.Enabled = !button2.Enabled;
                 button3.Enabled = !button3.Enabled;
 
-                string full = System.IO.Directory.GetCurrentDirectory();
-
                 //常に存在するレジストリキーパスで探索
-                string keyPath7 = @"SOFTWARE\AC6";
+                string ac6KeyPath = @"SOFTWARE\AC6";
 
-                // CreateSubKey creates SOFTWARE\AC6 if it is absent, so oldKey6 is not null here.
+                // CreateSubKey creates SOFTWARE\AC6 if it is absent, so ac6Key is not null here.
                 // tomcat5path is null only when the value itself is missing.
-                using (Microsoft.Win32.RegistryKey oldKey6 = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(keyPath7))
+                using (Microsoft.Win32.RegistryKey ac6Key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(ac6KeyPath))
                 {
-                    tomcat5path = (string)oldKey6.GetValue("tomcat5path");
+                    tomcat5path = (string)ac6Key.GetValue("tomcat5path");
                     //値がなければサービスのImagePathから取得
                     if (tomcat5path == null)
                     {
-                        string keyPath8 = @"SYSTEM\CurrentControlSet\Services\AssetCoordinator6";
+                        string serviceKeyPath = @"SYSTEM\CurrentControlSet\Services\AssetCoordinator6";
                         // OpenSubKey returns null when the service key is gone. GetValue then
                         // throws, and the outer catch shows the "already uninstalled" message.
-                        Microsoft.Win32.RegistryKey oldKey8 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyPath8, true);
-                        tomcat5path = (string)oldKey8.GetValue("ImagePath");
-                        oldKey8.Close();
+                        Microsoft.Win32.RegistryKey serviceKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(serviceKeyPath, true);
+                        tomcat5path = (string)serviceKey.GetValue("ImagePath");
+                        serviceKey.Close();
 
                         // This cut depends on ImagePath having exactly the layout the service
                         // installer writes: an opening quote, the install folder, then a
@@ -412,12 +410,11 @@ namespace AssetCoordinator6_Uninstall
                         // opening quote is stripped, and 41 characters are then removed from the
                         // shifted string. Any other length throws, or removes the wrong part, and
                         // the outer catch reports the service as already removed.
-                        string name11 = "\"";
-                        int ind1 = tomcat5path.LastIndexOf(name11);
+                        int lastQuote = tomcat5path.LastIndexOf("\"");
                         //テストでbin下で実行する場合は、ずらす文字を34にして要テスト
-                        ind1 = ind1 - 17;
+                        lastQuote = lastQuote - 17;
                         tomcat5path = tomcat5path.Remove(0, 1);
-                        tomcat5path = tomcat5path.Remove(ind1, 41);
+                        tomcat5path = tomcat5path.Remove(lastQuote, 41);
                     }
                 }
 
@@ -546,24 +543,24 @@ namespace AssetCoordinator6_Uninstall
                 // second GUID is read from the 64-bit view. This covers both .msi and .exe
                 // installs.
                 RegistryKey key1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyPath1);
-                string displayname1 = null;
+                string productUninstallString = null;
 
                 if (key1 == null)
                 {
                     string keyPath2 = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{65DD13A6-D09C-45D8-BB1D-60C775C050BD}";
                     //64bit側のレジストリの値を確認する
-                    displayname1 = getRegQueryValueEx(keyPath2, "UninstallString");
+                    productUninstallString = getRegQueryValueEx(keyPath2, "UninstallString");
 
                 }
                 else
                 {
-                    displayname1 = (string)key1.GetValue("UninstallString");
+                    productUninstallString = (string)key1.GetValue("UninstallString");
                     key1.Close();
                 }
 
                 // A null UninstallString means the entry is not installed, and no process is
                 // started.
-                if (displayname1 != null)
+                if (productUninstallString != null)
                 {
                     System.Diagnostics.ProcessStartInfo psI = new System.Diagnostics.ProcessStartInfo();
                     psI.FileName = System.Environment.GetEnvironmentVariable("ComSpec");
@@ -573,17 +570,17 @@ namespace AssetCoordinator6_Uninstall
                     psI.CreateNoWindow = true;
                     // cmd /c runs the stored UninstallString as a full command line, including its
                     // own quotes and switches.
-                    psI.Arguments = "/c " + displayname1;
+                    psI.Arguments = "/c " + productUninstallString;
                     // プロセスの作成
                     System.Diagnostics.Process p = System.Diagnostics.Process.Start(psI);
-                    //// 実行結果を格納
-                    string read1 = p.StandardOutput.ReadToEnd();
+                    //// 実行結果を読み捨てる
+                    p.StandardOutput.ReadToEnd();
                     p.WaitForExit();// プロセス終了まで待機
                     p.Close();
                 }
 
                 //コネクタ用Uninstaller
-                string displayname2 = null;
+                string connectorUninstallString = null;
 
                 string keyPath3 = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{29935E66-92EA-4601-8602-58BDF54A92B3}";
                 RegistryKey key2 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyPath3);
@@ -591,16 +588,16 @@ namespace AssetCoordinator6_Uninstall
                 {
                     string keyPath4 = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{D51778A6-D0A3-4BFF-9003-4AA27C0CB7D9}";
                     //64bit側のレジストリの値を確認する
-                    displayname2 = getRegQueryValueEx(keyPath4, "UninstallString");
+                    connectorUninstallString = getRegQueryValueEx(keyPath4, "UninstallString");
 
                 }
                 else
                 {
-                    displayname2 = (string)key2.GetValue("UninstallString");
+                    connectorUninstallString = (string)key2.GetValue("UninstallString");
                     key2.Close();
                 }
 
-                if (displayname2 != null)
+                if (connectorUninstallString != null)
                 {
                     System.Diagnostics.ProcessStartInfo psI = new System.Diagnostics.ProcessStartInfo();
                     psI.FileName = System.Environment.GetEnvironmentVariable("ComSpec");
@@ -608,11 +605,11 @@ namespace AssetCoordinator6_Uninstall
                     psI.RedirectStandardOutput = true;
                     psI.UseShellExecute = false;
                     psI.CreateNoWindow = true;
-                    psI.Arguments = "/c " + displayname2;
+                    psI.Arguments = "/c " + connectorUninstallString;
                     // プロセスの作成
                     System.Diagnostics.Process p = System.Diagnostics.Process.Start(psI);
-                    //// 実行結果を格納
-                    string read = p.StandardOutput.ReadToEnd();
+                    //// 実行結果を読み捨てる
+                    p.StandardOutput.ReadToEnd();
                     p.WaitForExit();// プロセス終了まで待機
                     p.Close();
                 }
@@ -649,7 +646,7 @@ namespace AssetCoordinator6_Uninstall
                 string keyPath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";
 
                 string[] subkeys;
-                names3 = null;
+                maintenanceUninstallString = null;
 
                 // CreateSubKey opens this key and creates it if it is absent. Each subkey below is
                 // also opened with CreateSubKey, so a name that has just been enumerated is not
@@ -658,7 +655,7 @@ namespace AssetCoordinator6_Uninstall
                 {
                     subkeys = keyU.GetSubKeyNames();
 
-                    Microsoft.Win32.RegistryKey keyUri = null;
+                    Microsoft.Win32.RegistryKey maintenanceKey = null;
 
                     foreach (string item in subkeys)
                     {
@@ -671,28 +668,28 @@ namespace AssetCoordinator6_Uninstall
                         // match, the last one enumerated wins.
                         if (nameS == "Asset Coordinator 6 Maintenance Tool" || nameS == "Asset Coordinator 6 MaintenanceTool")
                         {
-                            // names3 is cleared at each click, so a value found by an earlier click
-                            // is not run again when nothing matches on a later one.
-                            names3 = (string)keyS.GetValue("UninstallString");
+                            // maintenanceUninstallString is cleared at each click, so a value found by
+                            // an earlier click is not run again when nothing matches on a later one.
+                            maintenanceUninstallString = (string)keyS.GetValue("UninstallString");
 
-                            keyUri = keyS;
+                            maintenanceKey = keyS;
 
                         }
-                        if (keyS != keyUri) keyS.Close();
+                        if (keyS != maintenanceKey) keyS.Close();
                     }
                     // This assumes the form "MsiExec.exe /I{GUID}". Index 11 is the space, 12 is
                     // "/", and 13 is the switch letter, for example "I". A string shorter than 14
-                    // characters or a null names3 throws, which ends in the "already uninstalled"
-                    // message.
-                    string nam3 = names3.Substring(13, 1);
+                    // characters or a null maintenanceUninstallString throws, which ends in the
+                    // "already uninstalled" message.
+                    string uninstallSwitch = maintenanceUninstallString.Substring(13, 1);
 
-                    if (nam3 != "X")
+                    if (uninstallSwitch != "X")
                     {
-                        if (nam3 == "I")
+                        if (uninstallSwitch == "I")
                         {
                             // /I is the install or repair switch. Rewriting it to /X makes msiexec
                             // uninstall the product instead.
-                            names3 = names3.Replace("/I{", "/X{");
+                            maintenanceUninstallString = maintenanceUninstallString.Replace("/I{", "/X{");
                         }
                     }
 
@@ -702,11 +699,11 @@ namespace AssetCoordinator6_Uninstall
                     psI.RedirectStandardOutput = true;
                     psI.UseShellExecute = false;
                     psI.CreateNoWindow = true;
-                    psI.Arguments = "/c " + names3;
+                    psI.Arguments = "/c " + maintenanceUninstallString;
                     // プロセスの作成
                     System.Diagnostics.Process p = System.Diagnostics.Process.Start(psI);
-                    //// 実行結果を格納
-                    string read = p.StandardOutput.ReadToEnd();
+                    //// 実行結果を読み捨てる
+                    p.StandardOutput.ReadToEnd();
                     p.WaitForExit();// プロセス終了まで待機
                     p.Close();
 
@@ -714,10 +711,10 @@ namespace AssetCoordinator6_Uninstall
                     // After the uninstaller exits, the same key is re-read. A null value means the
                     // entry is gone and counts as success. Otherwise button2 is re-enabled so the
                     // step can be retried.
-                    string una = ((string)keyUri.GetValue("UninstallString"));
-                    keyUri.Close();
+                    string uninstallStringLeft = ((string)maintenanceKey.GetValue("UninstallString"));
+                    maintenanceKey.Close();
 
-                    if (una == null)
+                    if (uninstallStringLeft == null)
                     {
 
                         MessageBox.Show("Asset Coordinator 6 Maintenance Tool のアンインストール完了しました。", "アンインストール完了");
@@ -758,24 +755,24 @@ namespace AssetCoordinator6_Uninstall
                     button3.Enabled = !button3.Enabled;
 
                     //****************** SQL ServerのSetupのパスを指定 ****************************
-                    string keyPath4 = @"SOFTWARE\Microsoft\Microsoft SQL Server\MSSQL10_50.MSSQLSERVER\Setup";
-                    string keyPath5 = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Microsoft SQL Server 2008 R2";
+                    string sqlSetupKeyPath = @"SOFTWARE\Microsoft\Microsoft SQL Server\MSSQL10_50.MSSQLSERVER\Setup";
+                    string sqlUninstallKeyPath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Microsoft SQL Server 2008 R2";
                     string strSqlPath = null;
                     string uninstallstring = null;
-                    bool d21 = Is64bitOS();
+                    bool is64bit = Is64bitOS();
 
 
                     // CreateSubKey creates the Setup key if it is absent, so KeySql is not null in
                     // practice.
-                    RegistryKey KeySql = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(keyPath4);
+                    RegistryKey KeySql = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(sqlSetupKeyPath);
 
                     // On a 64-bit OS both values are read through the 64-bit view. On a 32-bit OS
                     // there is no separate view, so RegistryKey is used.
-                    if (d21)
+                    if (is64bit)
                     {
-                        strSqlPath = getRegQueryValueEx(keyPath4, "SqlProgramDir");
+                        strSqlPath = getRegQueryValueEx(sqlSetupKeyPath, "SqlProgramDir");
                         //アンインストール
-                        uninstallstring = getRegQueryValueEx(keyPath5, "UninstallString");
+                        uninstallstring = getRegQueryValueEx(sqlUninstallKeyPath, "UninstallString");
                     }
                     else
                     {
@@ -786,11 +783,11 @@ namespace AssetCoordinator6_Uninstall
                         }
 
                         //アンインストールプログラムパスを取得
-                        RegistryKey key5 = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(keyPath5);
-                        if (key5 != null)
+                        RegistryKey sqlUninstallKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(sqlUninstallKeyPath);
+                        if (sqlUninstallKey != null)
                         {
-                            uninstallstring = (string)key5.GetValue("UninstallString");
-                            key5.Close();
+                            uninstallstring = (string)sqlUninstallKey.GetValue("UninstallString");
+                            sqlUninstallKey.Close();
                         }
                     }
 
@@ -815,28 +812,28 @@ namespace AssetCoordinator6_Uninstall
                         psI.Arguments = "/c " + uninstallstring;
                         // プロセスの作成
                         System.Diagnostics.Process p = System.Diagnostics.Process.Start(psI);
-                        //// 実行結果を格納
-                        string read1 = p.StandardOutput.ReadToEnd();
+                        //// 実行結果を読み捨てる
+                        p.StandardOutput.ReadToEnd();
                         p.WaitForExit();// プロセス終了まで待機
                         p.Close();
 
-                        string una = null;
+                        string uninstallStringLeft = null;
 
                         // Success is judged by whether UninstallString is still readable under the
                         // Setup key once setup exits. A remaining value re-enables button3 for a
                         // retry.
-                        if (d21)
+                        if (is64bit)
                         {
-                            una = getRegQueryValueEx(keyPath4, "UninstallString");
+                            uninstallStringLeft = getRegQueryValueEx(sqlSetupKeyPath, "UninstallString");
                             KeySql.Close();
                         }
                         else 
                         {
-                            una = ((string)KeySql.GetValue("UninstallString"));
+                            uninstallStringLeft = ((string)KeySql.GetValue("UninstallString"));
                             KeySql.Close();
                         }
 
-                        if (una != null)
+                        if (uninstallStringLeft != null)
                         {
                             button3.Enabled = true;
                         }
@@ -847,28 +844,28 @@ namespace AssetCoordinator6_Uninstall
                             string message = "引き続き、SQL Server 2008 R2 Native Client をアンインストールします。";
                             string caption = "アンインストール";
                             MessageBox.Show(message, caption);
-                            string keyPath3 = string.Empty;
-                            string uninstallstring3 = null;
+                            string nativeClientKeyPath = string.Empty;
+                            string nativeClientUninstallString = null;
 
-                            if (d21)
+                            if (is64bit)
                             {
-                                keyPath3 = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{D186FB22-A57C-4B93-880A-D1A11090E996}";
+                                nativeClientKeyPath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{D186FB22-A57C-4B93-880A-D1A11090E996}";
                                 //アンインストール
-                                uninstallstring3 = getRegQueryValueEx(keyPath3, "UninstallString");
+                                nativeClientUninstallString = getRegQueryValueEx(nativeClientKeyPath, "UninstallString");
                             }
                             else
                             {
-                                keyPath3 = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{CE213242-2C17-4E62-9802-78C2DA800276}";
-                                RegistryKey key3 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyPath3);
+                                nativeClientKeyPath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{CE213242-2C17-4E62-9802-78C2DA800276}";
+                                RegistryKey nativeClientKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(nativeClientKeyPath);
                                 // OpenSubKey returns null when the Native Client entry is missing.
                                 // GetValue then throws, and the later registry and folder cleanup
                                 // is skipped.
-                                uninstallstring3 = (string)key3.GetValue("UninstallString");
-                                key3.Close();
+                                nativeClientUninstallString = (string)nativeClientKey.GetValue("UninstallString");
+                                nativeClientKey.Close();
                             }
 
 
-                            if (uninstallstring3 != null)
+                            if (nativeClientUninstallString != null)
                             {
                                 System.Diagnostics.ProcessStartInfo psI1 = new System.Diagnostics.ProcessStartInfo();
                                 psI1.FileName = System.Environment.GetEnvironmentVariable("ComSpec");
@@ -876,11 +873,11 @@ namespace AssetCoordinator6_Uninstall
                                 psI1.RedirectStandardOutput = true;
                                 psI1.UseShellExecute = false;
                                 psI1.CreateNoWindow = true;
-                                psI1.Arguments = "/c " + uninstallstring3;
+                                psI1.Arguments = "/c " + nativeClientUninstallString;
                                 // プロセスの作成
                                 System.Diagnostics.Process p1 = System.Diagnostics.Process.Start(psI1);
-                                //// 実行結果を格納
-                                string read = p1.StandardOutput.ReadToEnd();
+                                //// 実行結果を読み捨てる
+                                p1.StandardOutput.ReadToEnd();
                                 p1.WaitForExit();// プロセス終了まで待機
                                 p1.Close();
                             }
@@ -994,7 +991,7 @@ namespace AssetCoordinator6_Uninstall
         public static bool Is64bitOS()
         {
 
-            bool a = false;
+            bool is64bit = false;
 
             // OpenSubKey returns null if this key is absent, so the GetValue call below would then
             // throw.
@@ -1007,14 +1004,14 @@ namespace AssetCoordinator6_Uninstall
             string architecture = (string)key.GetValue("PROCESSOR_ARCHITECTURE");
 
             if (architecture == null || architecture == "x86")
-                a =  false;
+                is64bit =  false;
             else
-                a =  true;
+                is64bit =  true;
 
 
             key.Close();
 
-            return a;
+            return is64bit;
 
         }
 
