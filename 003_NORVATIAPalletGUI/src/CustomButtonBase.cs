@@ -296,24 +296,24 @@ namespace NORVATIA.PalletGUI
 
                     case TextImageRelation.ImageAboveText:
                         ptImage.X += (Width - ImageIcon.Width) / 2;	// 横中央に配置
-                        ptImage.Y += 6; // 上から6pxで配置
+                        ptImage.Y += frameSpace; // 上から6pxで配置
                         break;
 
                     case TextImageRelation.TextAboveImage:
                         ptImage.X += (Width - ImageIcon.Width) / 2;	// 横中央に配置
                         // With height 80 and an icon 32 high, the icon is placed at Y 42, which
                         // leaves the 6 px margin below it.
-                        ptImage.Y += Height - (6 + ImageIcon.Height);// 下辺から6pxで配置
+                        ptImage.Y += Height - (frameSpace + ImageIcon.Height);// 下辺から6pxで配置
                         break;
 
                     case TextImageRelation.ImageBeforeText:
-                        ptImage.X += 6;
+                        ptImage.X += frameSpace;
                         ptImage.Y += (Height - ImageIcon.Height) / 2;
                         break;
 
                     case TextImageRelation.TextBeforeImage:
                         // With width 100 and an icon 32 wide, the icon is placed at X 62.
-                        ptImage.X += Width - (6 + ImageIcon.Width);// 右辺から6pxで配置
+                        ptImage.X += Width - (frameSpace + ImageIcon.Width);// 右辺から6pxで配置
                         ptImage.Y += (Height - ImageIcon.Height) / 2;	// 縦中央に配置
                         break;
                 }
@@ -329,50 +329,50 @@ namespace NORVATIA.PalletGUI
                         strFormat.LineAlignment = StringAlignment.Center;
                         // The text keeps the same 6 px margin on every side as frameSpace, so
                         // width and height both lose 12.
-                        rcText.X = 6;
-                        rcText.Y = 6;
-                        rcText.Width = Width - 12;
-                        rcText.Height = Height - 12;
+                        rcText.X = frameSpace;
+                        rcText.Y = frameSpace;
+                        rcText.Width = Width - frameSpace * 2;
+                        rcText.Height = Height - frameSpace * 2;
                         break;
 
                     case TextImageRelation.ImageAboveText:
                         strFormat.Alignment = StringAlignment.Center;
                         strFormat.LineAlignment = StringAlignment.Near;
-                        rcText.X = 6;
-                        rcText.Y = 6 + cy;
-                        rcText.Width = Width - 12;
-                        rcText.Height = Height - (12 + cy);
+                        rcText.X = frameSpace;
+                        rcText.Y = frameSpace + cy;
+                        rcText.Width = Width - frameSpace * 2;
+                        rcText.Height = Height - (frameSpace * 2 + cy);
                         break;
 
                     case TextImageRelation.TextAboveImage:
                         strFormat.Alignment = StringAlignment.Center;
                         strFormat.LineAlignment = StringAlignment.Near;
-                        rcText.X = 6;
-                        rcText.Y = 6;
-                        rcText.Width = Width - 12;
+                        rcText.X = frameSpace;
+                        rcText.Y = frameSpace;
+                        rcText.Width = Width - frameSpace * 2;
                         // The text stays at the top, and its height leaves out the icon area and
                         // its offset at the bottom.
-                        rcText.Height = Height - (12 + cy);
+                        rcText.Height = Height - (frameSpace * 2 + cy);
                         break;
 
                     case TextImageRelation.ImageBeforeText:
                         strFormat.Alignment = StringAlignment.Near;
                         strFormat.LineAlignment = StringAlignment.Center;
-                        rcText.X = 6 + cx;
-                        rcText.Y = 6;
-                        rcText.Width = Width - (12 + cx);
-                        rcText.Height = Height - 12;
+                        rcText.X = frameSpace + cx;
+                        rcText.Y = frameSpace;
+                        rcText.Width = Width - (frameSpace * 2 + cx);
+                        rcText.Height = Height - frameSpace * 2;
                         break;
 
                     case TextImageRelation.TextBeforeImage:
                         strFormat.Alignment = StringAlignment.Near;
                         strFormat.LineAlignment = StringAlignment.Center;
-                        rcText.X = 6;
-                        rcText.Y = 6;
+                        rcText.X = frameSpace;
+                        rcText.Y = frameSpace;
                         // The text starts at the left margin, and its width leaves out the icon
                         // area and its offset on the right.
-                        rcText.Width = Width - (12 + cx);
-                        rcText.Height = Height - 12;
+                        rcText.Width = Width - (frameSpace * 2 + cx);
+                        rcText.Height = Height - frameSpace * 2;
                         break;
                 }
             }

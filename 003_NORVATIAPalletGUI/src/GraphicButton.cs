@@ -387,9 +387,9 @@ namespace NORVATIA.PalletGUI
 		/// </summary>
 		private void _DrawButtonBase(System.Drawing.Graphics g, GraphicButton.ButtonColorMode mode)
 		{
-			Color[] colors = this._GetButtonFrameColors(mode);
-			Color[] colors2 = this._GetButtonBaseColors(mode);
-			if (colors == null || colors2 == null)
+			Color[] frameColors = this._GetButtonFrameColors(mode);
+			Color[] baseColors = this._GetButtonBaseColors(mode);
+			if (frameColors == null || baseColors == null)
 				return;
 
 			Rectangle r = base.ClientRectangle;
@@ -399,13 +399,13 @@ namespace NORVATIA.PalletGUI
 				// Repeating 0.5 puts two stops at the same point, which gives a sharp horizontal
 				// split instead of a blend; the Colors array must have exactly four entries to
 				// match these positions.
-				cb.Positions = new float[]{0, (float)0.5, (float)0.5, 1};
-				cb.Colors = colors;
+				cb.Positions = new float[]{0, 0.5f, 0.5f, 1};
+				cb.Colors = frameColors;
 				lgb.InterpolationColors = cb;
-				UTY.FillRoundRectangle(g, lgb, r, 5);
+				UTY.FillRoundRectangle(g, lgb, r, buttonRound);
 				// A one-pixel line just above the midpoint, in the first frame colour, hides the
 				// seam where the two halves of the gradient meet.
-				using (Pen seam = new Pen(colors[0]))
+				using (Pen seam = new Pen(frameColors[0]))
 					g.DrawRectangle(seam, new Rectangle(r.Left + 1, r.Top + r.Height / 2 - 1, r.Width - 3, 1));
 			}
 			// Each Inflate(-1, -1) steps one pixel inward, giving an outer frame fill, an inner
@@ -414,16 +414,16 @@ namespace NORVATIA.PalletGUI
 			using (LinearGradientBrush lgb = new LinearGradientBrush(r, Color.Black, Color.White, LinearGradientMode.Vertical))
 			{
 				ColorBlend cb = new ColorBlend();
-				cb.Positions = new float[]{0, (float)0.5, (float)0.5, 1};
-				cb.Colors = colors2;
+				cb.Positions = new float[]{0, 0.5f, 0.5f, 1};
+				cb.Colors = baseColors;
 				lgb.InterpolationColors = cb;
-				UTY.FillRoundRectangle(g, lgb, r, 5);
-				using (Pen seam = new Pen(colors2[1]))
+				UTY.FillRoundRectangle(g, lgb, r, buttonRound);
+				using (Pen seam = new Pen(baseColors[1]))
 					g.DrawRectangle(seam, new Rectangle(r.Left + 1, r.Top + r.Height / 2 - 1, r.Width - 3, 1));
 			}
 			r.Inflate(-1, -1);
 			using (Pen ring = new Pen(Color.FromArgb(127, 255, 255, 255)))
-				UTY.DrawRoundRectangle(g, ring, r, 5);
+				UTY.DrawRoundRectangle(g, ring, r, buttonRound);
 		}
 		/// <summary>
 		/// ボタンにマークを描画します。

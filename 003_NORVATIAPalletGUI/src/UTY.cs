@@ -59,7 +59,7 @@ namespace NORVATIA.PalletGUI
 
 			// Passing 0 (false) returns the window's own copy of the menu, so removals affect only
 			// this form.
-			IntPtr hMenu = USER32.GetSystemMenu(form.Handle, (int)0);
+			IntPtr hMenu = USER32.GetSystemMenu(form.Handle, 0);
 			// Move and Size are always removed, whatever the flags say. Removing an entry that is
 			// already gone has no effect.
 			USER32.RemoveMenu(hMenu, SC_MOVE, MF_BYCOMMAND);
